@@ -20,12 +20,18 @@ namespace DALNEREX
             Bitmap[] images = new Bitmap[count];
             for (int i = 0; i < count; ++i)
             {
-                images[i] = new Bitmap(width, height);
-                Graphics graph = Graphics.FromImage(images[i]);
-                graph.Clear(Colors[i]);
-                graph.Dispose();
+                images[i] = Solid(Colors[i], width, height);
             }
             return images;
+        }
+
+        private static Bitmap Solid(Color color, int width, int height)
+        {
+            Bitmap image = new Bitmap(width, height);
+            Graphics graph = Graphics.FromImage(image);
+            graph.Clear(color);
+            graph.Dispose();
+            return image;
         }
 
         private static void AssertColor(Color expected, Bitmap bitmap, int x, int y)
@@ -74,7 +80,7 @@ namespace DALNEREX
         [Fact]
         public void Combine_FromFiles_AveragesSizesIntoCombine6()
         {
-            Bitmap result = CombineFiles(Solids(1, 900, 600)[0], Solids(2, 700, 500)[1]);
+            Bitmap result = CombineFiles(Solid(Colors[0], 900, 600), Solid(Colors[1], 700, 500));
 
             Assert.Equal(new Size(800, 550), result.Size);
             AssertColor(Colors[0], result, 530, 180);
@@ -145,7 +151,7 @@ namespace DALNEREX
         [Fact]
         public void Combine_FromFiles_TurnsPortraitAndCountsItAsLandscape()
         {
-            Bitmap result = CombineFiles(Solids(1, 900, 600)[0], Solids(2, 500, 700)[1]);
+            Bitmap result = CombineFiles(Solid(Colors[0], 900, 600), Solid(Colors[1], 500, 700));
 
             Assert.Equal(new Size(800, 550), result.Size);
             AssertColor(Colors[1], result, 130, 90);
@@ -193,7 +199,7 @@ namespace DALNEREX
             {
                 Assert.True(ContainsRed(image));
             }
-            Assert.False(ContainsRed(Solids(1)[0]));
+            Assert.False(ContainsRed(Solid(Colors[0], 400, 300)));
         }
 
         [Fact]
