@@ -22,7 +22,7 @@ namespace DALNEREX
                 // Bitmap is built from a memory copy rather than the file stream. GDI+ needs its
                 // source stream to stay open for the bitmap's lifetime, and this way the file
                 // itself can be closed at once.
-                FileStream fileStream = new FileStream(filenames[i], FileMode.Open);
+                FileStream fileStream = new FileStream(filenames[i], FileMode.Open, FileAccess.Read);
                 MemoryStream memStream = new MemoryStream();
                 fileStream.CopyTo(memStream);
                 fileStream.Close();
@@ -87,6 +87,10 @@ namespace DALNEREX
                     }
             }
 
+            foreach (Bitmap img in imgs)
+            {
+                img.Dispose();
+            }
             return bitmap2;
         }
 
@@ -114,6 +118,7 @@ namespace DALNEREX
                     graph.Save();
                 }
             }
+            graph.Dispose();
             return result;
         }
         public static Bitmap Combine2(Bitmap[] images, int startIndex, int maxWidth, int maxHeight)
@@ -167,6 +172,7 @@ namespace DALNEREX
                 Graphics graphsl = Graphics.FromImage(images[imageIndex]);
                 graphsl.DrawString(imageIndex.ToString(), font2, System.Drawing.Brushes.Red, textPoint2);
                 graphsl.Save();
+                graphsl.Dispose();
                 graph.DrawImage(images[imageIndex++], destRect, srcRect, GraphicsUnit.Pixel);
             }
             if (imageIndex < images.Length)
@@ -176,20 +182,22 @@ namespace DALNEREX
                 srcRect = new Rectangle(0, 0, images[imageIndex].Width, images[imageIndex].Height);
                 SizeF textLength = graphsl.MeasureString(imageIndex.ToString(), font2);
                 // The first loop grows font2 until its text is at least maxHeight / 20 pixels
-                // tall. The second shrinks it until it is no taller than that. The target uses
-                // integer division, and the resulting font2 carries over into the next slot.
+                // tall. The second shrinks it until it is no taller than that, or down to 1 point,
+                // the smallest size a font takes. The target uses integer division, and the
+                // resulting font2 carries over into the next slot.
                 while(maxHeight / 20 > textLength.Height)
                 {
-                    font2 = new System.Drawing.Font(font2.FontFamily, font2.Size + 1, font2.Style);
+                    using (System.Drawing.Font font = font2) font2 = new System.Drawing.Font(font.FontFamily, font.Size + 1, font.Style);
                     textLength = graphsl.MeasureString(imageIndex.ToString(), font2);
                 }
-                while (maxHeight / 20 < textLength.Height)
+                while (maxHeight / 20 < textLength.Height && font2.Size > 1)
                 {
-                    font2 = new System.Drawing.Font(font2.FontFamily, font2.Size - 1, font2.Style);
+                    using (System.Drawing.Font font = font2) font2 = new System.Drawing.Font(font.FontFamily, font.Size - 1, font.Style);
                     textLength = graphsl.MeasureString(imageIndex.ToString(), font2);
                 }
-                graphsl.DrawString(imageIndex.ToString(), font1, System.Drawing.Brushes.Red, textPoint1);
+                graphsl.DrawString(imageIndex.ToString(), font2, System.Drawing.Brushes.Red, textPoint1);
                 graphsl.Save();
+                graphsl.Dispose();
                 graph.DrawImage(images[imageIndex++], destRect, srcRect, GraphicsUnit.Pixel);
             }
             if (imageIndex < images.Length)
@@ -200,16 +208,17 @@ namespace DALNEREX
                 SizeF textLength = graphsl.MeasureString(imageIndex.ToString(), font2);
                 while (maxHeight / 20 > textLength.Height)
                 {
-                    font2 = new System.Drawing.Font(font2.FontFamily, font2.Size + 1, font2.Style);
+                    using (System.Drawing.Font font = font2) font2 = new System.Drawing.Font(font.FontFamily, font.Size + 1, font.Style);
                     textLength = graphsl.MeasureString(imageIndex.ToString(), font2);
                 }
-                while (maxHeight / 20 < textLength.Height)
+                while (maxHeight / 20 < textLength.Height && font2.Size > 1)
                 {
-                    font2 = new System.Drawing.Font(font2.FontFamily, font2.Size - 1, font2.Style);
+                    using (System.Drawing.Font font = font2) font2 = new System.Drawing.Font(font.FontFamily, font.Size - 1, font.Style);
                     textLength = graphsl.MeasureString(imageIndex.ToString(), font2);
                 }
-                graphsl.DrawString(imageIndex.ToString(), font1, System.Drawing.Brushes.Red, textPoint1);
+                graphsl.DrawString(imageIndex.ToString(), font2, System.Drawing.Brushes.Red, textPoint1);
                 graphsl.Save();
+                graphsl.Dispose();
                 graph.DrawImage(images[imageIndex++], destRect, srcRect, GraphicsUnit.Pixel);
             }
             if (imageIndex < images.Length)
@@ -220,16 +229,17 @@ namespace DALNEREX
                 SizeF textLength = graphsl.MeasureString(imageIndex.ToString(), font2);
                 while (maxHeight / 20 > textLength.Height)
                 {
-                    font2 = new System.Drawing.Font(font2.FontFamily, font2.Size + 1, font2.Style);
+                    using (System.Drawing.Font font = font2) font2 = new System.Drawing.Font(font.FontFamily, font.Size + 1, font.Style);
                     textLength = graphsl.MeasureString(imageIndex.ToString(), font2);
                 }
-                while (maxHeight / 20 < textLength.Height)
+                while (maxHeight / 20 < textLength.Height && font2.Size > 1)
                 {
-                    font2 = new System.Drawing.Font(font2.FontFamily, font2.Size - 1, font2.Style);
+                    using (System.Drawing.Font font = font2) font2 = new System.Drawing.Font(font.FontFamily, font.Size - 1, font.Style);
                     textLength = graphsl.MeasureString(imageIndex.ToString(), font2);
                 }
-                graphsl.DrawString(imageIndex.ToString(), font1, System.Drawing.Brushes.Red, textPoint1);
+                graphsl.DrawString(imageIndex.ToString(), font2, System.Drawing.Brushes.Red, textPoint1);
                 graphsl.Save();
+                graphsl.Dispose();
                 graph.DrawImage(images[imageIndex++], destRect, srcRect, GraphicsUnit.Pixel);
             }
             if (imageIndex < images.Length)
@@ -240,16 +250,17 @@ namespace DALNEREX
                 SizeF textLength = graphsl.MeasureString(imageIndex.ToString(), font2);
                 while (maxHeight / 20 > textLength.Height)
                 {
-                    font2 = new System.Drawing.Font(font2.FontFamily, font2.Size + 1, font2.Style);
+                    using (System.Drawing.Font font = font2) font2 = new System.Drawing.Font(font.FontFamily, font.Size + 1, font.Style);
                     textLength = graphsl.MeasureString(imageIndex.ToString(), font2);
                 }
-                while (maxHeight / 20 < textLength.Height)
+                while (maxHeight / 20 < textLength.Height && font2.Size > 1)
                 {
-                    font2 = new System.Drawing.Font(font2.FontFamily, font2.Size - 1, font2.Style);
+                    using (System.Drawing.Font font = font2) font2 = new System.Drawing.Font(font.FontFamily, font.Size - 1, font.Style);
                     textLength = graphsl.MeasureString(imageIndex.ToString(), font2);
                 }
-                graphsl.DrawString(imageIndex.ToString(), font1, System.Drawing.Brushes.Red, textPoint1);
+                graphsl.DrawString(imageIndex.ToString(), font2, System.Drawing.Brushes.Red, textPoint1);
                 graphsl.Save();
+                graphsl.Dispose();
                 graph.DrawImage(images[imageIndex++], destRect, srcRect, GraphicsUnit.Pixel);
             }
             if (imageIndex < images.Length)
@@ -260,18 +271,22 @@ namespace DALNEREX
                 SizeF textLength = graphsl.MeasureString(imageIndex.ToString(), font2);
                 while (maxHeight / 20 > textLength.Height)
                 {
-                    font2 = new System.Drawing.Font(font2.FontFamily, font2.Size + 1, font2.Style);
+                    using (System.Drawing.Font font = font2) font2 = new System.Drawing.Font(font.FontFamily, font.Size + 1, font.Style);
                     textLength = graphsl.MeasureString(imageIndex.ToString(), font2);
                 }
-                while (maxHeight / 20 < textLength.Height)
+                while (maxHeight / 20 < textLength.Height && font2.Size > 1)
                 {
-                    font2 = new System.Drawing.Font(font2.FontFamily, font2.Size - 1, font2.Style);
+                    using (System.Drawing.Font font = font2) font2 = new System.Drawing.Font(font.FontFamily, font.Size - 1, font.Style);
                     textLength = graphsl.MeasureString(imageIndex.ToString(), font2);
                 }
-                graphsl.DrawString(imageIndex.ToString(), font1, System.Drawing.Brushes.Red, textPoint1);
+                graphsl.DrawString(imageIndex.ToString(), font2, System.Drawing.Brushes.Red, textPoint1);
                 graphsl.Save();
+                graphsl.Dispose();
                 graph.DrawImage(images[imageIndex++], destRect, srcRect, GraphicsUnit.Pixel);
             }
+            graph.Dispose();
+            font1.Dispose();
+            font2.Dispose();
             return result;
         }
         /// <summary>

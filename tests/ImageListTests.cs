@@ -200,6 +200,8 @@ namespace DALNEREX
                 Assert.True(ContainsRed(image));
             }
             Assert.False(ContainsRed(Solid(Colors[0], 400, 300)));
+            // A collage too small for even a 1-point label keeps its labels at 1 point.
+            Assert.Equal(new Size(40, 40), ImageList.Combine6(Solids(2), 0, 40, 40).Size);
         }
 
         [Fact]
