@@ -150,7 +150,6 @@ namespace DALNEREX
             Bitmap result = new Bitmap(maxWidth, maxHeight);
             Graphics graph = Graphics.FromImage(result);
             int imageIndex = startIndex;
-            System.Drawing.Font font1 = new System.Drawing.Font(FontFamily.GenericMonospace, 144, FontStyle.Bold);
             System.Drawing.Font font2 = new System.Drawing.Font(FontFamily.GenericMonospace, 72, FontStyle.Bold);
             // These offsets are computed from the collage size but applied in each source image's
             // own pixel space.
@@ -285,7 +284,6 @@ namespace DALNEREX
                 graph.DrawImage(images[imageIndex++], destRect, srcRect, GraphicsUnit.Pixel);
             }
             graph.Dispose();
-            font1.Dispose();
             font2.Dispose();
             return result;
         }
