@@ -11,8 +11,6 @@ namespace DALNEREX
         public static Bitmap Combine(string[] filenames)
         {
             List<Bitmap> imgs = new List<Bitmap>();
-            List<Bitmap> imgs2 = new List<Bitmap>();
-            Bitmap bitmap = null;
             Bitmap bitmap2 = null;
             int widthAvg = 0;
             int heightAvg = 0;
@@ -104,7 +102,6 @@ namespace DALNEREX
             Bitmap result = new Bitmap(maxWidth * countX, maxHeight * countY);
             Graphics graph = Graphics.FromImage(result);
             int imageIndex = startIndex;
-            int num = countX > countY ? countX : countY;
             graph.InterpolationMode = InterpolationMode.High;
             graph.SmoothingMode = SmoothingMode.HighQuality;
             graph.Clear(System.Drawing.Color.Black);
