@@ -11,7 +11,7 @@ namespace DALNEREX
         public static Bitmap Combine(string[] filenames)
         {
             List<Bitmap> imgs = new List<Bitmap>();
-            Bitmap bitmap2 = null;
+            Bitmap result = null;
             int widthAvg = 0;
             int heightAvg = 0;
 
@@ -55,32 +55,32 @@ namespace DALNEREX
             {
                 case 2:
                     {
-                        bitmap2 = Combine6(imgs.ToArray(), 0, widthAvg, heightAvg);
+                        result = Combine6(imgs.ToArray(), 0, widthAvg, heightAvg);
                         break;
                     }
                 case 3:
                     {
-                        bitmap2 = Combine6(imgs.ToArray(), 0, widthAvg, heightAvg);
+                        result = Combine6(imgs.ToArray(), 0, widthAvg, heightAvg);
                         break;
                     }
                 case 4:
                     {
-                        bitmap2 = Combine6(imgs.ToArray(), 0, widthAvg, heightAvg);
+                        result = Combine6(imgs.ToArray(), 0, widthAvg, heightAvg);
                         break;
                     }
                 case 5:
                     {
-                        bitmap2 = Combine6(imgs.ToArray(), 0, widthAvg, heightAvg);
+                        result = Combine6(imgs.ToArray(), 0, widthAvg, heightAvg);
                         break;
                     }
                 case 6:
                     {
-                        bitmap2 = Combine6(imgs.ToArray(), 0, widthAvg, heightAvg);
+                        result = Combine6(imgs.ToArray(), 0, widthAvg, heightAvg);
                         break;
                     }
                 default:
                     {
-                        bitmap2 = Combine6(imgs.ToArray(), 0, widthAvg, heightAvg);
+                        result = Combine6(imgs.ToArray(), 0, widthAvg, heightAvg);
                         break;
                     }
             }
@@ -89,7 +89,7 @@ namespace DALNEREX
             {
                 img.Dispose();
             }
-            return bitmap2;
+            return result;
         }
 
         /// <summary>
@@ -147,7 +147,7 @@ namespace DALNEREX
             Bitmap result = new Bitmap(maxWidth, maxHeight);
             Graphics graph = Graphics.FromImage(result);
             int imageIndex = startIndex;
-            System.Drawing.Font font2 = new System.Drawing.Font(FontFamily.GenericMonospace, 72, FontStyle.Bold);
+            System.Drawing.Font labelFont = new System.Drawing.Font(FontFamily.GenericMonospace, 72, FontStyle.Bold);
             // These offsets are computed from the collage size but applied in each source image's
             // own pixel space.
             Point textPoint1 = new Point(result.Width / 20, result.Height / 20);
@@ -166,7 +166,7 @@ namespace DALNEREX
                 // stay stamped afterwards. Each label is the image's index in the array and is
                 // drawn before scaling, so it shrinks along with the picture.
                 Graphics graphsl = Graphics.FromImage(images[imageIndex]);
-                graphsl.DrawString(imageIndex.ToString(), font2, System.Drawing.Brushes.Red, textPoint2);
+                graphsl.DrawString(imageIndex.ToString(), labelFont, System.Drawing.Brushes.Red, textPoint2);
                 graphsl.Save();
                 graphsl.Dispose();
                 graph.DrawImage(images[imageIndex++], destRect, srcRect, GraphicsUnit.Pixel);
@@ -176,22 +176,22 @@ namespace DALNEREX
                 Graphics graphsl = Graphics.FromImage(images[imageIndex]);
                 destRect = new Rectangle(0, 0, maxWidth / 3, maxHeight / 3);
                 srcRect = new Rectangle(0, 0, images[imageIndex].Width, images[imageIndex].Height);
-                SizeF textLength = graphsl.MeasureString(imageIndex.ToString(), font2);
-                // The first loop grows font2 until its text is at least maxHeight / 20 pixels
+                SizeF textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
+                // The first loop grows labelFont until its text is at least maxHeight / 20 pixels
                 // tall. The second shrinks it until it is no taller than that, or down to 1 point,
                 // the smallest size a font takes. The target uses integer division, and the
-                // resulting font2 carries over into the next slot.
+                // resulting labelFont carries over into the next slot.
                 while(maxHeight / 20 > textLength.Height)
                 {
-                    using (System.Drawing.Font font = font2) font2 = new System.Drawing.Font(font.FontFamily, font.Size + 1, font.Style);
-                    textLength = graphsl.MeasureString(imageIndex.ToString(), font2);
+                    using (System.Drawing.Font font = labelFont) labelFont = new System.Drawing.Font(font.FontFamily, font.Size + 1, font.Style);
+                    textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
                 }
-                while (maxHeight / 20 < textLength.Height && font2.Size > 1)
+                while (maxHeight / 20 < textLength.Height && labelFont.Size > 1)
                 {
-                    using (System.Drawing.Font font = font2) font2 = new System.Drawing.Font(font.FontFamily, font.Size - 1, font.Style);
-                    textLength = graphsl.MeasureString(imageIndex.ToString(), font2);
+                    using (System.Drawing.Font font = labelFont) labelFont = new System.Drawing.Font(font.FontFamily, font.Size - 1, font.Style);
+                    textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
                 }
-                graphsl.DrawString(imageIndex.ToString(), font2, System.Drawing.Brushes.Red, textPoint1);
+                graphsl.DrawString(imageIndex.ToString(), labelFont, System.Drawing.Brushes.Red, textPoint1);
                 graphsl.Save();
                 graphsl.Dispose();
                 graph.DrawImage(images[imageIndex++], destRect, srcRect, GraphicsUnit.Pixel);
@@ -201,18 +201,18 @@ namespace DALNEREX
                 Graphics graphsl = Graphics.FromImage(images[imageIndex]);
                 destRect = new Rectangle(0, maxHeight / 3, maxWidth / 3, maxHeight / 3);
                 srcRect = new Rectangle(0, 0, images[imageIndex].Width, images[imageIndex].Height);
-                SizeF textLength = graphsl.MeasureString(imageIndex.ToString(), font2);
+                SizeF textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
                 while (maxHeight / 20 > textLength.Height)
                 {
-                    using (System.Drawing.Font font = font2) font2 = new System.Drawing.Font(font.FontFamily, font.Size + 1, font.Style);
-                    textLength = graphsl.MeasureString(imageIndex.ToString(), font2);
+                    using (System.Drawing.Font font = labelFont) labelFont = new System.Drawing.Font(font.FontFamily, font.Size + 1, font.Style);
+                    textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
                 }
-                while (maxHeight / 20 < textLength.Height && font2.Size > 1)
+                while (maxHeight / 20 < textLength.Height && labelFont.Size > 1)
                 {
-                    using (System.Drawing.Font font = font2) font2 = new System.Drawing.Font(font.FontFamily, font.Size - 1, font.Style);
-                    textLength = graphsl.MeasureString(imageIndex.ToString(), font2);
+                    using (System.Drawing.Font font = labelFont) labelFont = new System.Drawing.Font(font.FontFamily, font.Size - 1, font.Style);
+                    textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
                 }
-                graphsl.DrawString(imageIndex.ToString(), font2, System.Drawing.Brushes.Red, textPoint1);
+                graphsl.DrawString(imageIndex.ToString(), labelFont, System.Drawing.Brushes.Red, textPoint1);
                 graphsl.Save();
                 graphsl.Dispose();
                 graph.DrawImage(images[imageIndex++], destRect, srcRect, GraphicsUnit.Pixel);
@@ -222,18 +222,18 @@ namespace DALNEREX
                 Graphics graphsl = Graphics.FromImage(images[imageIndex]);
                 destRect = new Rectangle(0, maxHeight * 2 / 3, maxWidth / 3, maxHeight / 3);
                 srcRect = new Rectangle(0, 0, images[imageIndex].Width, images[imageIndex].Height);
-                SizeF textLength = graphsl.MeasureString(imageIndex.ToString(), font2);
+                SizeF textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
                 while (maxHeight / 20 > textLength.Height)
                 {
-                    using (System.Drawing.Font font = font2) font2 = new System.Drawing.Font(font.FontFamily, font.Size + 1, font.Style);
-                    textLength = graphsl.MeasureString(imageIndex.ToString(), font2);
+                    using (System.Drawing.Font font = labelFont) labelFont = new System.Drawing.Font(font.FontFamily, font.Size + 1, font.Style);
+                    textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
                 }
-                while (maxHeight / 20 < textLength.Height && font2.Size > 1)
+                while (maxHeight / 20 < textLength.Height && labelFont.Size > 1)
                 {
-                    using (System.Drawing.Font font = font2) font2 = new System.Drawing.Font(font.FontFamily, font.Size - 1, font.Style);
-                    textLength = graphsl.MeasureString(imageIndex.ToString(), font2);
+                    using (System.Drawing.Font font = labelFont) labelFont = new System.Drawing.Font(font.FontFamily, font.Size - 1, font.Style);
+                    textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
                 }
-                graphsl.DrawString(imageIndex.ToString(), font2, System.Drawing.Brushes.Red, textPoint1);
+                graphsl.DrawString(imageIndex.ToString(), labelFont, System.Drawing.Brushes.Red, textPoint1);
                 graphsl.Save();
                 graphsl.Dispose();
                 graph.DrawImage(images[imageIndex++], destRect, srcRect, GraphicsUnit.Pixel);
@@ -243,18 +243,18 @@ namespace DALNEREX
                 Graphics graphsl = Graphics.FromImage(images[imageIndex]);
                 destRect = new Rectangle(maxWidth / 3, maxHeight * 2 / 3, maxWidth / 3, maxHeight / 3);
                 srcRect = new Rectangle(0, 0, images[imageIndex].Width, images[imageIndex].Height);
-                SizeF textLength = graphsl.MeasureString(imageIndex.ToString(), font2);
+                SizeF textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
                 while (maxHeight / 20 > textLength.Height)
                 {
-                    using (System.Drawing.Font font = font2) font2 = new System.Drawing.Font(font.FontFamily, font.Size + 1, font.Style);
-                    textLength = graphsl.MeasureString(imageIndex.ToString(), font2);
+                    using (System.Drawing.Font font = labelFont) labelFont = new System.Drawing.Font(font.FontFamily, font.Size + 1, font.Style);
+                    textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
                 }
-                while (maxHeight / 20 < textLength.Height && font2.Size > 1)
+                while (maxHeight / 20 < textLength.Height && labelFont.Size > 1)
                 {
-                    using (System.Drawing.Font font = font2) font2 = new System.Drawing.Font(font.FontFamily, font.Size - 1, font.Style);
-                    textLength = graphsl.MeasureString(imageIndex.ToString(), font2);
+                    using (System.Drawing.Font font = labelFont) labelFont = new System.Drawing.Font(font.FontFamily, font.Size - 1, font.Style);
+                    textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
                 }
-                graphsl.DrawString(imageIndex.ToString(), font2, System.Drawing.Brushes.Red, textPoint1);
+                graphsl.DrawString(imageIndex.ToString(), labelFont, System.Drawing.Brushes.Red, textPoint1);
                 graphsl.Save();
                 graphsl.Dispose();
                 graph.DrawImage(images[imageIndex++], destRect, srcRect, GraphicsUnit.Pixel);
@@ -264,24 +264,24 @@ namespace DALNEREX
                 Graphics graphsl = Graphics.FromImage(images[imageIndex]);
                 destRect = new Rectangle(maxWidth * 2 / 3, maxHeight * 2 / 3, maxWidth / 3, maxHeight / 3);
                 srcRect = new Rectangle(0, 0, images[imageIndex].Width, images[imageIndex].Height);
-                SizeF textLength = graphsl.MeasureString(imageIndex.ToString(), font2);
+                SizeF textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
                 while (maxHeight / 20 > textLength.Height)
                 {
-                    using (System.Drawing.Font font = font2) font2 = new System.Drawing.Font(font.FontFamily, font.Size + 1, font.Style);
-                    textLength = graphsl.MeasureString(imageIndex.ToString(), font2);
+                    using (System.Drawing.Font font = labelFont) labelFont = new System.Drawing.Font(font.FontFamily, font.Size + 1, font.Style);
+                    textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
                 }
-                while (maxHeight / 20 < textLength.Height && font2.Size > 1)
+                while (maxHeight / 20 < textLength.Height && labelFont.Size > 1)
                 {
-                    using (System.Drawing.Font font = font2) font2 = new System.Drawing.Font(font.FontFamily, font.Size - 1, font.Style);
-                    textLength = graphsl.MeasureString(imageIndex.ToString(), font2);
+                    using (System.Drawing.Font font = labelFont) labelFont = new System.Drawing.Font(font.FontFamily, font.Size - 1, font.Style);
+                    textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
                 }
-                graphsl.DrawString(imageIndex.ToString(), font2, System.Drawing.Brushes.Red, textPoint1);
+                graphsl.DrawString(imageIndex.ToString(), labelFont, System.Drawing.Brushes.Red, textPoint1);
                 graphsl.Save();
                 graphsl.Dispose();
                 graph.DrawImage(images[imageIndex++], destRect, srcRect, GraphicsUnit.Pixel);
             }
             graph.Dispose();
-            font2.Dispose();
+            labelFont.Dispose();
             return result;
         }
         /// <summary>
