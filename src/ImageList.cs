@@ -104,7 +104,7 @@ namespace DALNEREX
             int imageIndex = startIndex;
             graph.InterpolationMode = InterpolationMode.High;
             graph.SmoothingMode = SmoothingMode.HighQuality;
-            graph.Clear(System.Drawing.Color.Black);
+            graph.Clear(Color.Black);
             for (int i = 0; i < countY && imageIndex < images.Length; ++i)
             {
                 for (int j = 0; j < countX && imageIndex < images.Length; ++j)
@@ -147,7 +147,7 @@ namespace DALNEREX
             Bitmap result = new Bitmap(maxWidth, maxHeight);
             Graphics graph = Graphics.FromImage(result);
             int imageIndex = startIndex;
-            System.Drawing.Font labelFont = new System.Drawing.Font(FontFamily.GenericMonospace, 72, FontStyle.Bold);
+            Font labelFont = new Font(FontFamily.GenericMonospace, 72, FontStyle.Bold);
             // These offsets are computed from the collage size but applied in each source image's
             // own pixel space.
             Point textPoint1 = new Point(result.Width / 20, result.Height / 20);
@@ -158,7 +158,7 @@ namespace DALNEREX
             Rectangle srcRect = new Rectangle(0, 0, images[startIndex].Width, images[startIndex].Height);
             graph.InterpolationMode = InterpolationMode.High;
             graph.SmoothingMode = SmoothingMode.HighQuality;
-            graph.Clear(System.Drawing.Color.Black);
+            graph.Clear(Color.Black);
 
             if (imageIndex < images.Length)
             {
@@ -166,7 +166,7 @@ namespace DALNEREX
                 // stay stamped afterwards. Each label is the image's index in the array and is
                 // drawn before scaling, so it shrinks along with the picture.
                 Graphics graphsl = Graphics.FromImage(images[imageIndex]);
-                graphsl.DrawString(imageIndex.ToString(), labelFont, System.Drawing.Brushes.Red, textPoint2);
+                graphsl.DrawString(imageIndex.ToString(), labelFont, Brushes.Red, textPoint2);
                 graphsl.Save();
                 graphsl.Dispose();
                 graph.DrawImage(images[imageIndex++], destRect, srcRect, GraphicsUnit.Pixel);
@@ -183,15 +183,15 @@ namespace DALNEREX
                 // resulting labelFont carries over into the next slot.
                 while(maxHeight / 20 > textLength.Height)
                 {
-                    using (System.Drawing.Font font = labelFont) labelFont = new System.Drawing.Font(font.FontFamily, font.Size + 1, font.Style);
+                    using (Font font = labelFont) labelFont = new Font(font.FontFamily, font.Size + 1, font.Style);
                     textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
                 }
                 while (maxHeight / 20 < textLength.Height && labelFont.Size > 1)
                 {
-                    using (System.Drawing.Font font = labelFont) labelFont = new System.Drawing.Font(font.FontFamily, font.Size - 1, font.Style);
+                    using (Font font = labelFont) labelFont = new Font(font.FontFamily, font.Size - 1, font.Style);
                     textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
                 }
-                graphsl.DrawString(imageIndex.ToString(), labelFont, System.Drawing.Brushes.Red, textPoint1);
+                graphsl.DrawString(imageIndex.ToString(), labelFont, Brushes.Red, textPoint1);
                 graphsl.Save();
                 graphsl.Dispose();
                 graph.DrawImage(images[imageIndex++], destRect, srcRect, GraphicsUnit.Pixel);
@@ -204,15 +204,15 @@ namespace DALNEREX
                 SizeF textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
                 while (maxHeight / 20 > textLength.Height)
                 {
-                    using (System.Drawing.Font font = labelFont) labelFont = new System.Drawing.Font(font.FontFamily, font.Size + 1, font.Style);
+                    using (Font font = labelFont) labelFont = new Font(font.FontFamily, font.Size + 1, font.Style);
                     textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
                 }
                 while (maxHeight / 20 < textLength.Height && labelFont.Size > 1)
                 {
-                    using (System.Drawing.Font font = labelFont) labelFont = new System.Drawing.Font(font.FontFamily, font.Size - 1, font.Style);
+                    using (Font font = labelFont) labelFont = new Font(font.FontFamily, font.Size - 1, font.Style);
                     textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
                 }
-                graphsl.DrawString(imageIndex.ToString(), labelFont, System.Drawing.Brushes.Red, textPoint1);
+                graphsl.DrawString(imageIndex.ToString(), labelFont, Brushes.Red, textPoint1);
                 graphsl.Save();
                 graphsl.Dispose();
                 graph.DrawImage(images[imageIndex++], destRect, srcRect, GraphicsUnit.Pixel);
@@ -225,15 +225,15 @@ namespace DALNEREX
                 SizeF textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
                 while (maxHeight / 20 > textLength.Height)
                 {
-                    using (System.Drawing.Font font = labelFont) labelFont = new System.Drawing.Font(font.FontFamily, font.Size + 1, font.Style);
+                    using (Font font = labelFont) labelFont = new Font(font.FontFamily, font.Size + 1, font.Style);
                     textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
                 }
                 while (maxHeight / 20 < textLength.Height && labelFont.Size > 1)
                 {
-                    using (System.Drawing.Font font = labelFont) labelFont = new System.Drawing.Font(font.FontFamily, font.Size - 1, font.Style);
+                    using (Font font = labelFont) labelFont = new Font(font.FontFamily, font.Size - 1, font.Style);
                     textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
                 }
-                graphsl.DrawString(imageIndex.ToString(), labelFont, System.Drawing.Brushes.Red, textPoint1);
+                graphsl.DrawString(imageIndex.ToString(), labelFont, Brushes.Red, textPoint1);
                 graphsl.Save();
                 graphsl.Dispose();
                 graph.DrawImage(images[imageIndex++], destRect, srcRect, GraphicsUnit.Pixel);
@@ -246,15 +246,15 @@ namespace DALNEREX
                 SizeF textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
                 while (maxHeight / 20 > textLength.Height)
                 {
-                    using (System.Drawing.Font font = labelFont) labelFont = new System.Drawing.Font(font.FontFamily, font.Size + 1, font.Style);
+                    using (Font font = labelFont) labelFont = new Font(font.FontFamily, font.Size + 1, font.Style);
                     textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
                 }
                 while (maxHeight / 20 < textLength.Height && labelFont.Size > 1)
                 {
-                    using (System.Drawing.Font font = labelFont) labelFont = new System.Drawing.Font(font.FontFamily, font.Size - 1, font.Style);
+                    using (Font font = labelFont) labelFont = new Font(font.FontFamily, font.Size - 1, font.Style);
                     textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
                 }
-                graphsl.DrawString(imageIndex.ToString(), labelFont, System.Drawing.Brushes.Red, textPoint1);
+                graphsl.DrawString(imageIndex.ToString(), labelFont, Brushes.Red, textPoint1);
                 graphsl.Save();
                 graphsl.Dispose();
                 graph.DrawImage(images[imageIndex++], destRect, srcRect, GraphicsUnit.Pixel);
@@ -267,15 +267,15 @@ namespace DALNEREX
                 SizeF textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
                 while (maxHeight / 20 > textLength.Height)
                 {
-                    using (System.Drawing.Font font = labelFont) labelFont = new System.Drawing.Font(font.FontFamily, font.Size + 1, font.Style);
+                    using (Font font = labelFont) labelFont = new Font(font.FontFamily, font.Size + 1, font.Style);
                     textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
                 }
                 while (maxHeight / 20 < textLength.Height && labelFont.Size > 1)
                 {
-                    using (System.Drawing.Font font = labelFont) labelFont = new System.Drawing.Font(font.FontFamily, font.Size - 1, font.Style);
+                    using (Font font = labelFont) labelFont = new Font(font.FontFamily, font.Size - 1, font.Style);
                     textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
                 }
-                graphsl.DrawString(imageIndex.ToString(), labelFont, System.Drawing.Brushes.Red, textPoint1);
+                graphsl.DrawString(imageIndex.ToString(), labelFont, Brushes.Red, textPoint1);
                 graphsl.Save();
                 graphsl.Dispose();
                 graph.DrawImage(images[imageIndex++], destRect, srcRect, GraphicsUnit.Pixel);
