@@ -165,18 +165,18 @@ namespace DALNEREX
                 // Numbers are drawn onto the source bitmaps themselves, so the caller's images
                 // stay stamped afterwards. Each label is the image's index in the array and is
                 // drawn before scaling, so it shrinks along with the picture.
-                Graphics graphsl = Graphics.FromImage(images[imageIndex]);
-                graphsl.DrawString(imageIndex.ToString(), labelFont, Brushes.Red, textPoint2);
-                graphsl.Save();
-                graphsl.Dispose();
+                Graphics sourceGraph = Graphics.FromImage(images[imageIndex]);
+                sourceGraph.DrawString(imageIndex.ToString(), labelFont, Brushes.Red, textPoint2);
+                sourceGraph.Save();
+                sourceGraph.Dispose();
                 graph.DrawImage(images[imageIndex++], destRect, srcRect, GraphicsUnit.Pixel);
             }
             if (imageIndex < images.Length)
             {
-                Graphics graphsl = Graphics.FromImage(images[imageIndex]);
+                Graphics sourceGraph = Graphics.FromImage(images[imageIndex]);
                 destRect = new Rectangle(0, 0, maxWidth / 3, maxHeight / 3);
                 srcRect = new Rectangle(0, 0, images[imageIndex].Width, images[imageIndex].Height);
-                SizeF textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
+                SizeF textLength = sourceGraph.MeasureString(imageIndex.ToString(), labelFont);
                 // The first loop grows labelFont until its text is at least maxHeight / 20 pixels
                 // tall. The second shrinks it until it is no taller than that, or down to 1 point,
                 // the smallest size a font takes. The target uses integer division, and the
@@ -184,100 +184,100 @@ namespace DALNEREX
                 while(maxHeight / 20 > textLength.Height)
                 {
                     using (Font font = labelFont) labelFont = new Font(font.FontFamily, font.Size + 1, font.Style);
-                    textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
+                    textLength = sourceGraph.MeasureString(imageIndex.ToString(), labelFont);
                 }
                 while (maxHeight / 20 < textLength.Height && labelFont.Size > 1)
                 {
                     using (Font font = labelFont) labelFont = new Font(font.FontFamily, font.Size - 1, font.Style);
-                    textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
+                    textLength = sourceGraph.MeasureString(imageIndex.ToString(), labelFont);
                 }
-                graphsl.DrawString(imageIndex.ToString(), labelFont, Brushes.Red, textPoint1);
-                graphsl.Save();
-                graphsl.Dispose();
+                sourceGraph.DrawString(imageIndex.ToString(), labelFont, Brushes.Red, textPoint1);
+                sourceGraph.Save();
+                sourceGraph.Dispose();
                 graph.DrawImage(images[imageIndex++], destRect, srcRect, GraphicsUnit.Pixel);
             }
             if (imageIndex < images.Length)
             {
-                Graphics graphsl = Graphics.FromImage(images[imageIndex]);
+                Graphics sourceGraph = Graphics.FromImage(images[imageIndex]);
                 destRect = new Rectangle(0, maxHeight / 3, maxWidth / 3, maxHeight / 3);
                 srcRect = new Rectangle(0, 0, images[imageIndex].Width, images[imageIndex].Height);
-                SizeF textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
+                SizeF textLength = sourceGraph.MeasureString(imageIndex.ToString(), labelFont);
                 while (maxHeight / 20 > textLength.Height)
                 {
                     using (Font font = labelFont) labelFont = new Font(font.FontFamily, font.Size + 1, font.Style);
-                    textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
+                    textLength = sourceGraph.MeasureString(imageIndex.ToString(), labelFont);
                 }
                 while (maxHeight / 20 < textLength.Height && labelFont.Size > 1)
                 {
                     using (Font font = labelFont) labelFont = new Font(font.FontFamily, font.Size - 1, font.Style);
-                    textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
+                    textLength = sourceGraph.MeasureString(imageIndex.ToString(), labelFont);
                 }
-                graphsl.DrawString(imageIndex.ToString(), labelFont, Brushes.Red, textPoint1);
-                graphsl.Save();
-                graphsl.Dispose();
+                sourceGraph.DrawString(imageIndex.ToString(), labelFont, Brushes.Red, textPoint1);
+                sourceGraph.Save();
+                sourceGraph.Dispose();
                 graph.DrawImage(images[imageIndex++], destRect, srcRect, GraphicsUnit.Pixel);
             }
             if (imageIndex < images.Length)
             {
-                Graphics graphsl = Graphics.FromImage(images[imageIndex]);
+                Graphics sourceGraph = Graphics.FromImage(images[imageIndex]);
                 destRect = new Rectangle(0, maxHeight * 2 / 3, maxWidth / 3, maxHeight / 3);
                 srcRect = new Rectangle(0, 0, images[imageIndex].Width, images[imageIndex].Height);
-                SizeF textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
+                SizeF textLength = sourceGraph.MeasureString(imageIndex.ToString(), labelFont);
                 while (maxHeight / 20 > textLength.Height)
                 {
                     using (Font font = labelFont) labelFont = new Font(font.FontFamily, font.Size + 1, font.Style);
-                    textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
+                    textLength = sourceGraph.MeasureString(imageIndex.ToString(), labelFont);
                 }
                 while (maxHeight / 20 < textLength.Height && labelFont.Size > 1)
                 {
                     using (Font font = labelFont) labelFont = new Font(font.FontFamily, font.Size - 1, font.Style);
-                    textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
+                    textLength = sourceGraph.MeasureString(imageIndex.ToString(), labelFont);
                 }
-                graphsl.DrawString(imageIndex.ToString(), labelFont, Brushes.Red, textPoint1);
-                graphsl.Save();
-                graphsl.Dispose();
+                sourceGraph.DrawString(imageIndex.ToString(), labelFont, Brushes.Red, textPoint1);
+                sourceGraph.Save();
+                sourceGraph.Dispose();
                 graph.DrawImage(images[imageIndex++], destRect, srcRect, GraphicsUnit.Pixel);
             }
             if (imageIndex < images.Length)
             {
-                Graphics graphsl = Graphics.FromImage(images[imageIndex]);
+                Graphics sourceGraph = Graphics.FromImage(images[imageIndex]);
                 destRect = new Rectangle(maxWidth / 3, maxHeight * 2 / 3, maxWidth / 3, maxHeight / 3);
                 srcRect = new Rectangle(0, 0, images[imageIndex].Width, images[imageIndex].Height);
-                SizeF textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
+                SizeF textLength = sourceGraph.MeasureString(imageIndex.ToString(), labelFont);
                 while (maxHeight / 20 > textLength.Height)
                 {
                     using (Font font = labelFont) labelFont = new Font(font.FontFamily, font.Size + 1, font.Style);
-                    textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
+                    textLength = sourceGraph.MeasureString(imageIndex.ToString(), labelFont);
                 }
                 while (maxHeight / 20 < textLength.Height && labelFont.Size > 1)
                 {
                     using (Font font = labelFont) labelFont = new Font(font.FontFamily, font.Size - 1, font.Style);
-                    textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
+                    textLength = sourceGraph.MeasureString(imageIndex.ToString(), labelFont);
                 }
-                graphsl.DrawString(imageIndex.ToString(), labelFont, Brushes.Red, textPoint1);
-                graphsl.Save();
-                graphsl.Dispose();
+                sourceGraph.DrawString(imageIndex.ToString(), labelFont, Brushes.Red, textPoint1);
+                sourceGraph.Save();
+                sourceGraph.Dispose();
                 graph.DrawImage(images[imageIndex++], destRect, srcRect, GraphicsUnit.Pixel);
             }
             if (imageIndex < images.Length)
             {
-                Graphics graphsl = Graphics.FromImage(images[imageIndex]);
+                Graphics sourceGraph = Graphics.FromImage(images[imageIndex]);
                 destRect = new Rectangle(maxWidth * 2 / 3, maxHeight * 2 / 3, maxWidth / 3, maxHeight / 3);
                 srcRect = new Rectangle(0, 0, images[imageIndex].Width, images[imageIndex].Height);
-                SizeF textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
+                SizeF textLength = sourceGraph.MeasureString(imageIndex.ToString(), labelFont);
                 while (maxHeight / 20 > textLength.Height)
                 {
                     using (Font font = labelFont) labelFont = new Font(font.FontFamily, font.Size + 1, font.Style);
-                    textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
+                    textLength = sourceGraph.MeasureString(imageIndex.ToString(), labelFont);
                 }
                 while (maxHeight / 20 < textLength.Height && labelFont.Size > 1)
                 {
                     using (Font font = labelFont) labelFont = new Font(font.FontFamily, font.Size - 1, font.Style);
-                    textLength = graphsl.MeasureString(imageIndex.ToString(), labelFont);
+                    textLength = sourceGraph.MeasureString(imageIndex.ToString(), labelFont);
                 }
-                graphsl.DrawString(imageIndex.ToString(), labelFont, Brushes.Red, textPoint1);
-                graphsl.Save();
-                graphsl.Dispose();
+                sourceGraph.DrawString(imageIndex.ToString(), labelFont, Brushes.Red, textPoint1);
+                sourceGraph.Save();
+                sourceGraph.Dispose();
                 graph.DrawImage(images[imageIndex++], destRect, srcRect, GraphicsUnit.Pixel);
             }
             graph.Dispose();
